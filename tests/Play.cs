@@ -11,7 +11,7 @@ using Xunit;
 /// Drives the example's scenes as a player would. Each test starts clean: its own PlayerPrefs
 /// file, a fixed seed, and the menu loaded anew, so Menu's statics are read back from it.
 /// </summary>
-public abstract class Play
+public abstract class Play : IDisposable
 {
     static Play()
     {
@@ -22,6 +22,11 @@ public abstract class Play
     {
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs"));
         UnityEngine.Random.InitState(7);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(Environment.GetEnvironmentVariable("PLAYERPREFS_FILE"));
     }
 
     /// <summary>Starts the menu on progress saved as an earlier run would have.</summary>
