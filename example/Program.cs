@@ -15,6 +15,8 @@ public static class Program
 {
     /// <summary>The play area is centred on the screen, and the pointer is in canvas units.</summary>
     const float HALF_WIDTH = 320, HALF_HEIGHT = 568;
+    /// <summary>Shown with their positions: these objects, and the children of these layers.</summary>
+    static readonly string[] play_objects = { "sp_role", "pet_layer" };
     static readonly string[] play_layers = { "sp_layer", "item_layer", "pet_layer" };
     static bool pressed;
     static int interstitials_seen;
@@ -155,7 +157,7 @@ public static class Program
             o.Append(text != null ? " \"" + text.text + "\"" : "");
             o.Append(image?.sprite != null ? " [" + image.sprite.name + "]" : "");
             o.Append(button != null ? (button.interactable ? " <button>" : " <button, off>") : "");
-            if (t.gameObject.name == "sp_role" || t.parent != null && play_layers.Contains(t.parent.gameObject.name))
+            if (play_objects.Contains(group.Key) || t.parent != null && play_layers.Contains(t.parent.gameObject.name))
             {
                 o.Append(" at " + string.Join(" ", group.Select(g => g.localPosition)));
             }

@@ -1,6 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): only the members the scripts call. Tweens run side by side in
 // scaled time, updated each frame by the Unity stand-in's loop in the order they were made; a
-// tween whose target is destroyed is dropped.
+// tween whose target is destroyed is dropped, and loading a scene ends them all.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -115,10 +115,9 @@ namespace DG.Tweening
             return DOTween.Add(new Tweener { target = target, to = endValue, duration = duration });
         }
 
-        public static int DOKill(this Component target)
+        public static void DOKill(this Component target)
         {
             DOTween.Kill(target.transform);
-            return 0;
         }
     }
 

@@ -601,14 +601,7 @@ namespace UnityEngine
             {
                 info = methods[key] = m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             }
-            try
-            {
-                info?.Invoke(m, args);
-            }
-            catch (TargetInvocationException e)
-            {
-                throw e.InnerException;
-            }
+            info?.Invoke(m, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
 
         /// <summary>Bodies move by their velocity, then overlapping colliders are told.</summary>
