@@ -40,7 +40,7 @@ public static class Program
         Frames(2);
     }
 
-    public static void Frames(int count)
+    static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
         {

@@ -34,15 +34,37 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    /// <summary>What both ads share: they load at once and close when shown.</summary>
+    public abstract class Ad
     {
-        /// <summary>How many interstitials were shown, for the host to see.</summary>
-        public static int shown_count;
         bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdClosed;
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        protected void Load()
+        {
+            loaded = true;
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected void Close()
+        {
+            loaded = false;
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class InterstitialAd : Ad
+    {
+        /// <summary>How many interstitials were shown, for the host to see.</summary>
+        public static int shown_count;
 
         public InterstitialAd(string adUnitId)
         {
@@ -50,54 +72,36 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            loaded = false;
             shown_count++;
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            Close();
         }
 
+        /// <summary>Nothing to free: there is no ad network.</summary>
         public void Destroy()
         {
-            loaded = false;
         }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : Ad
     {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
-        bool loaded;
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            loaded = false;
             OnAdRewarded?.Invoke(this, new Reward());
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            Close();
         }
     }
 }

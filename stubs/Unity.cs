@@ -317,7 +317,8 @@ namespace UnityEngine
             return (float)(Math.Acos(Math.Clamp(cos, -1, 1)) * 180 / Math.PI);
         }
 
-        public override string ToString() => string.Format("({0:0}, {1:0})", x, y);
+        /// <summary>Whole units, as the host prints positions.</summary>
+        public override string ToString() => string.Format("({0}, {1})", Math.Round(x) + 0, Math.Round(y) + 0);
     }
 
     /// <summary>A turn about z only: the game is flat.</summary>

@@ -1,8 +1,6 @@
 using System.Linq;
-using DG.Tweening;
 using GoogleMobileAds.Api;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>One short test a job of design.md, in its order.</summary>
