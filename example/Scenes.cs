@@ -141,9 +141,7 @@ public static class Scenes
         var pet1 = pets.sp_pet[1].GetComponent<SpPet1>();
         pet1.flash = Collide(Make("flash", pet1.transform, 0, 0, "flah_small"), 300);
         var pet2 = pets.sp_pet[2].GetComponent<SpPet2>();
-        pet2.push = Add<UnityArmatureComponent>("push", pet2.transform);
-        pet2.push.gameObject.tag = "push_small";
-        Collide(pet2.push.gameObject, 300);
+        pet2.push = Collide(Make("push", pet2.transform, 0, 0, "push_small"), 300).AddComponent<UnityArmatureComponent>();
         var role = Add<Role>("sp_role", c);
         game.sp_role = Collide(role.gameObject, 100);
         game.sp_role.tag = "role";
