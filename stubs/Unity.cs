@@ -507,7 +507,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys now what Destroy left for the end of the frame.</summary>
-        public static void Flush()
+        static void Flush()
         {
             while (to_destroy.Count > 0)
             {
