@@ -358,7 +358,7 @@ public class Game : MonoBehaviour
     {
         // pos must hold at least 27 spawn points.
         int rand = Random.Range(0, 27);
-        int box_type = Random.Range(4, 8);
+        int box_type = Random.Range(4, 9);
         
         Vector3 pos = this.pos[rand].transform.localPosition;
         string typename = "Pre/enemy_box0";

@@ -29,7 +29,7 @@ public class Menu : MonoBehaviour
     /// </summary>
     public static int MAX_LV = 20;
     /// <summary>
-    /// Pet levels run 0..MAX_PET_LV, where 0 means locked; pet_data[i] needs MAX_PET_LV entries,
+    /// Pet levels run 0..MAX_PET_LV, where 0 means locked; pet_data[i] needs MAX_PET_LV + 1 entries,
     /// index 0 being the unlock price and index n the cost of going from level n to n+1.
     /// </summary>
     public static int MAX_PET_LV = 20;
@@ -405,7 +405,7 @@ public class Menu : MonoBehaviour
         {
             // Rows are split on CRLF only, so the CSV files must be saved with Windows line
             // endings; row 0 is the header and column 0 is a label, and both are skipped.
-            string[] tt_str_rows = tt_www.text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            string[] tt_str_rows = tt_www.text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             int rows = tt_str_rows.Length;
             string[] tt_keys = tt_str_rows[0].Split(',');
             int columns = tt_keys.Length;
@@ -419,7 +419,7 @@ public class Menu : MonoBehaviour
                 for (int j = 0; j < rows - 1; j++)
                 {
                     string[] tt_strs = tt_str_rows[1 + j].Split(',');
-                    data2.Add(float.Parse(tt_strs[1 + i]));
+                    data2.Add(float.Parse(tt_strs[1 + i], System.Globalization.CultureInfo.InvariantCulture));
                 }
                 game_data.Add(data2);
             }
@@ -439,7 +439,7 @@ public class Menu : MonoBehaviour
 
         if (tt_www1.isDone)
         {
-            string[] tt_str_rows = tt_www1.text.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            string[] tt_str_rows = tt_www1.text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             int rows = tt_str_rows.Length;
             string[] tt_keys = tt_str_rows[0].Split(',');
             int columns = tt_keys.Length;
@@ -473,7 +473,7 @@ public class Menu : MonoBehaviour
         string tt_pat = "file://" + Application.dataPath + "/StreamingAssets";
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            tt_pat = Application.dataPath + "/Raw";
+            tt_pat = "file://" + Application.dataPath + "/Raw";
         }
 
         if (Application.platform == RuntimePlatform.Android)

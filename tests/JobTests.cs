@@ -112,7 +112,7 @@ public class JobTests : Play
 
         Run("wait 0.6");
         var box = Assert.Single(Children("sp_layer", "box")).GetComponent<Box>();
-        Assert.Contains(box.box_hp / 10, new[] { 4, 5, 6, 7 });
+        Assert.Contains(box.box_hp / 10, new[] { 4, 5, 6, 7, 8 });
         Assert.Contains(Game.share().pos, p => (p.transform.localPosition - box.transform.localPosition).magnitude < 5);
 
         Assert.True(Reviving(() => Children("item_layer").Any()));

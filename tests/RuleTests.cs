@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -20,6 +22,24 @@ public class RuleTests : Play
         Assert.All(Menu.pet_data, column => Assert.Equal(21, column.Count));
         Assert.Equal(new[] { 500, 1000, 1500, 2000 }, Menu.pet_data.Select(column => column[0]));
         Assert.Equal(new[] { 2000, 3000, 4000, 5000 }, Menu.pet_data.Select(column => column[20]));
+
+        // Saved with a final line break, and read where the comma is the decimal separator.
+        string file = Path.Combine(Application.dataPath, "StreamingAssets", "xml", "game_data.csv");
+        string shipped = File.ReadAllText(file);
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            File.WriteAllText(file, shipped.Replace("\r\n1,10,50,3,", "\r\n1,10,50,3.5,") + "\r\n");
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Start();
+            Assert.All(Menu.game_data, column => Assert.Equal(20, column.Count));
+            Assert.Equal(3.5f, Menu.game_data[2][0]);
+        }
+        finally
+        {
+            File.WriteAllText(file, shipped);
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -65,9 +85,10 @@ public class RuleTests : Play
             int factor = 20 * (1 + shown / 10);
             int type = box.GetComponent<Box>().box_hp / factor;
             Assert.Equal(type * factor, box.GetComponent<Box>().box_hp);
-            Assert.InRange(type, 4, 7);
-            Assert.Equal(type == 7 ? "enemy_box1" : "enemy_box0", box.name);
+            Assert.InRange(type, 4, 8);
+            Assert.Equal(type == 8 ? "enemy_box2" : type == 7 ? "enemy_box1" : "enemy_box0", box.name);
         }
+        Assert.Contains(Children("sp_layer", "box"), box => box.name == "enemy_box2");
     }
 
     [Fact]
