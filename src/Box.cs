@@ -115,40 +115,40 @@ public class Box : MonoBehaviour
 			push_time = 0;
 			// Stops the chase tween so it does not override the push force.
 			transform.DOKill ();
-			Vector3 v3_1 = Game.share ().sp_role.transform.localPosition;
-			Vector3 v3_2 = this.transform.localPosition;
-			Vector3 dir = v3_2-v3_1 ;   
+			Vector3 role_pos = Game.share ().sp_role.transform.localPosition;
+			Vector3 box_pos = this.transform.localPosition;
+			Vector3 dir = box_pos-role_pos ;   
 			// Angle is unsigned (0 to 180) and is negated when the box is right of the role, so
 			// the rotation points away from it. For example, a box directly right gives 90, then
 			// -90, then a push of (1, 0).
 			float angle = Vector3.Angle(dir, Vector3.up);
 
-			if (v3_2.x > v3_1.x) {
+			if (box_pos.x > role_pos.x) {
 				angle = -angle;
 			}
 
 
-			Vector2 XX = Quaternion.Euler(0, 0, angle)* Vector2.up;
-			box_rb.AddForce(new Vector2 (XX.x*150, XX.y*150));
+			Vector2 push_dir = Quaternion.Euler(0, 0, angle)* Vector2.up;
+			box_rb.AddForce(new Vector2 (push_dir.x*150, push_dir.y*150));
 		}
 		if (collision.tag == "push_small" && Game.share().can_push_small && !be_push2)
 		{
 			be_push2 = true;
 			push_time2 = 0;
 			transform.DOKill ();
-			Vector3 v3_1 = Game.share ().sp_role.transform.localPosition;
-			Vector3 v3_2 = this.transform.localPosition;
-			Vector3 dir = v3_2-v3_1 ;   
+			Vector3 role_pos = Game.share ().sp_role.transform.localPosition;
+			Vector3 box_pos = this.transform.localPosition;
+			Vector3 dir = box_pos-role_pos ;   
 			float angle = Vector3.Angle(dir, Vector3.up);
 
-			if (v3_2.x > v3_1.x) {
+			if (box_pos.x > role_pos.x) {
 				angle = -angle;
 			}
 			Debug.Log ("angle = " + angle);
 
-			Vector2 XX = Quaternion.Euler(0, 0, angle)* Vector2.up;
+			Vector2 push_dir = Quaternion.Euler(0, 0, angle)* Vector2.up;
 
-			box_rb.AddForce(new Vector2 (XX.x*75, XX.y*75));
+			box_rb.AddForce(new Vector2 (push_dir.x*75, push_dir.y*75));
 		}
 	}
 
