@@ -73,10 +73,10 @@ public class PetLayer : MonoBehaviour
         // along the pet's facing.
         var tt_angle = pet_angle[0] + all_angle;
 
-        Vector3 local_pos = transform.TransformPoint(sp_pet[0].transform.localPosition);
+        Vector3 world_pos = transform.TransformPoint(sp_pet[0].transform.localPosition);
         // The pet's world position is converted into canvas space, because the egg is parented
         // with worldPositionStays set to false.
-        Vector3 canvas_pos = Game.share().main_canvas.transform.InverseTransformPoint(local_pos);
+        Vector3 canvas_pos = Game.share().main_canvas.transform.InverseTransformPoint(world_pos);
 
 
 
@@ -89,8 +89,8 @@ public class PetLayer : MonoBehaviour
 
     public void addShit_small()
     {
-        Vector3 local_pos = transform.TransformPoint(sp_pet[3].transform.localPosition);
-        Vector3 canvas_pos = Game.share().main_canvas.transform.InverseTransformPoint(local_pos);
+        Vector3 world_pos = transform.TransformPoint(sp_pet[3].transform.localPosition);
+        Vector3 canvas_pos = Game.share().main_canvas.transform.InverseTransformPoint(world_pos);
 
         GameObject obj = Instantiate(Resources.Load("Pre/sp_shit"), canvas_pos, Quaternion.Euler(new Vector3(0, 0, 0))) as GameObject;
         obj.transform.SetParent(Game.share().sp_layer.transform, false);
