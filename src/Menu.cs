@@ -367,7 +367,7 @@ public class Menu : MonoBehaviour
     private void refreshFreeTime()
     {
         // Wait before each pet unlocks for free, in seconds: 10 minutes, 10 hours, 1 day, 2 days.
-        int[] sys_time = { 60 * 10, 60 * 10 * 60, 60 * 60 * 24, 60 * 60 * 24 * 2 };
+        int[] free_wait_time = { 60 * 10, 60 * 10 * 60, 60 * 60 * 24, 60 * 60 * 24 * 2 };
 
         for (int i = 0; i < 4; i++)
         {
@@ -375,7 +375,7 @@ public class Menu : MonoBehaviour
             {
                 // Time left equals the wait minus the seconds since first launch; a negative
                 // result is clamped to 0, and FixedUpdate then unlocks the pet on the next tick.
-                free_need_time[i] = sys_time[i] + (int)(free_sys_time - getSysTime());
+                free_need_time[i] = free_wait_time[i] + (int)(free_sys_time - getSysTime());
                 if (free_need_time[i] <= 0)
                 {
                     free_need_time[i] = 0;
@@ -415,13 +415,13 @@ public class Menu : MonoBehaviour
             // Transposed as it loads: each CSV column becomes one list indexed by level row.
             for (int i = 0; i < columns - 1; i++)
             {
-                List<float> data2 = new List<float>();
+                List<float> column = new List<float>();
                 for (int j = 0; j < rows - 1; j++)
                 {
                     string[] tt_strs = tt_str_rows[1 + j].Split(',');
-                    data2.Add(float.Parse(tt_strs[1 + i], System.Globalization.CultureInfo.InvariantCulture));
+                    column.Add(float.Parse(tt_strs[1 + i], System.Globalization.CultureInfo.InvariantCulture));
                 }
-                game_data.Add(data2);
+                game_data.Add(column);
             }
 
             Debug.Log(game_data[0][game_chick_lv[1] - 1]);
@@ -448,13 +448,13 @@ public class Menu : MonoBehaviour
 
             for (int i = 0; i < columns - 1; i++)
             {
-                List<int> data2 = new List<int>();
+                List<int> column = new List<int>();
                 for (int j = 0; j < rows - 1; j++)
                 {
                     string[] tt_strs = tt_str_rows[1 + j].Split(',');
-                    data2.Add(int.Parse(tt_strs[1 + i]));
+                    column.Add(int.Parse(tt_strs[1 + i]));
                 }
-                pet_data.Add(data2);
+                pet_data.Add(column);
             }
 
             Debug.Log(pet_data[0][2]);
